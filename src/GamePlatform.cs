@@ -1,0 +1,6 @@
+internal enum GamePlatform
+{
+    Desktop = 0,
+    Android = 1,
+    iOS = 2,
+}

@@ -1,0 +1,6 @@
+internal interface IGameModeRules
+{
+    void Setup(GameModeState gameModeState);
+    void Update(GameModeState gameModeState);
+    void LoadNextLevel(GameModeState gameModeState);
+}

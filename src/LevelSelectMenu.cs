@@ -1,0 +1,167 @@
+using Impeller;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+internal sealed class LevelSelectMenu : MonoBehaviour
+{
+    public GameObject ExitApplication;
+
+    public ButtonPresser[] ModeButtons;
+    public ButtonPresser UpgradesButton;
+
+    public ButtonPresser ConfirmExitApplication;
+    public ButtonPresser DismissExitApplication;
+
+    public Transform UpgradeMenu;
+
+    public ButtonPresser ResetProfileButton;
+    public ButtonPresser AddTenPrimesButton;
+    public ButtonPresser UnlockModeButton;
+
+
+    private bool InputBlocked;
+    private bool ExitApplicationAllowed;
+    private bool ExitApplicationActive;
+    private bool PaywallActive = true;
+
+    #region Standard Functions
+    private void Start()
+    {
+         // PaywallActive is cleared before the buttons are wired, so every unlocked mode gets the
+         // playable callback.
+         PaywallActive = false;
+
+        //Exiting the app is only allowed on Android
+        if (Application.platform != RuntimePlatform.Android)
+            ExitApplicationAllowed = false;
+
+        ExitApplication.SetActive(false);
+
+        this.ConfirmExitApplication.OnPressCallback = () =>
+        {
+            Debug.Log("Exiting the application.");
+            ExitApplication.SetActive(false);
+            Application.Quit();
+        };
+
+        this.DismissExitApplication.OnPressCallback = () =>
+        {
+            Debug.Log("Dismiss the application.");
+            ExitApplication.SetActive(false);
+        };
+
+        this.UpdateModeButtonsDelegate();
+
+        if (PlayerData.Instance.IsUpgradeMenuEnabled())
+        {
+            this.UpgradesButton.OnPressCallback = () =>
+            {
+                if (InputBlocked)
+                    return;
+
+                EventsIntegration.buttonPressed("upgrades", (int) Ga_Buttons.UPGRADES_BACK);
+                Utility.Play(GameObject.FindGameObjectWithTag(Tag.SoundEffectPlayer).GetComponent<AudioSource>(), "UI_ButtonPush", 1f);
+                Camera.main.GetComponent<Follower>().Target = this.UpgradeMenu;
+                this.UpgradeMenu.GetComponent<UpgradeMenu>().OnOpen();
+
+
+            };
+        }
+        else
+        {
+          
+            this.UpgradesButton.gameObject.SetActive(false);
+        }
+    }
+
+    private void Update()
+    {
+        //Pressing 'escape' brings up the alert to exit the app
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            // Brings up the exit prompt on every platform; ExitApplicationAllowed is not checked
+            // here.
+            ExitApplication.SetActive(true);
+        }
+    }
+
+    private void UpdateModeButtonsDelegate()
+    {
+        for (var i = 0; i < ModeButtons.Length; ++i)
+        {
+            var openButton = ModeButtons[i];
+            // Button index i maps directly to GameMode value i, so ModeButtons must follow the
+            // enum order.
+            var mode = (GameMode)i;
+            //If we don't have any problems, then go ahead and start the mission!
+            if (i == 0 || PlayerData.Instance.IsModeUnlocked(mode))
+            {
+                if (i != 0 && PaywallActive)
+                {
+                    openButton.OnPressCallback = () =>
+                    {
+                        if (InputBlocked)
+                            return;
+                    };
+                }
+                else
+                {
+
+                    openButton.OnPressCallback = () =>
+                    {
+                        if (InputBlocked)
+                            return;
+
+                        Utility.Play(
+                            GameObject.FindGameObjectWithTag(Tag.SoundEffectPlayer).GetComponent<AudioSource>(), "UI_ButtonPush", 1f);
+
+                        UILayers.Current = UILayer.Game;
+                        GameModes.NextToLoad = mode;
+                        Logger.Log(LogEvent.LevelStarted, mode);
+
+                        if (mode == GameMode.Action1)
+                        {
+                            EventsIntegration.buttonPressed("action 1", (int) Ga_Buttons.LEVEL_SELECT);
+                        }
+                        else if (mode == GameMode.Action2)
+                        {
+                            EventsIntegration.buttonPressed("action 2", (int) Ga_Buttons.LEVEL_SELECT);
+                        }
+                        else if (mode == GameMode.Action3)
+                        {
+                            EventsIntegration.buttonPressed("action 3", (int) Ga_Buttons.LEVEL_SELECT);
+                        }
+                        else if (mode == GameMode.Action4)
+                        {
+                            EventsIntegration.buttonPressed("action 4", (int) Ga_Buttons.LEVEL_SELECT);
+                        }
+                        else if (mode == GameMode.Action5)
+                        {
+                            EventsIntegration.buttonPressed("action 5", (int) Ga_Buttons.LEVEL_SELECT);
+                        }
+
+                        EventsIntegration.gameState(1, (int) Ga_Flows.PLAYING);
+
+                        SceneManager.LoadScene("Action");
+                    };
+
+                }
+            }
+            else // Deactivate the buttons and destroy them!
+            {
+                openButton.gameObject.SetActive(false);
+                // Removes only the ButtonPresser component; the GameObject is deactivated but
+                // kept.
+                Destroy(openButton);
+            }
+        }
+    }
+    #endregion
+
+    private void OnDestroy()
+    {
+    }
+
+
+
+}

@@ -1,0 +1,6 @@
+internal enum MainMenu
+{
+    FirstLoad = 0,
+    LevelSelect = 1,
+    Upgrades = 2,
+}

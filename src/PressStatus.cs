@@ -1,0 +1,6 @@
+internal enum PressStatus
+{
+    Idle,
+    Released,
+    LeftBounds,
+}

@@ -1,0 +1,6 @@
+internal enum TutorialType
+{
+    None = 0,
+    Basic = 1,
+    Bomb = 2,
+}
