@@ -278,7 +278,7 @@ internal sealed class ActionRules : ILevelRules
 		return nextComposite;
 	}
 
-	void AddAsteroid(LevelState state, string prefab, bool isFast, Maybe<int> requiredValue)
+	void AddAsteroid(LevelState state, string prefab, bool fast, Maybe<int> requiredValue)
 	{
 		int value;
 		if (requiredValue.HasValue)
@@ -294,7 +294,7 @@ internal sealed class ActionRules : ILevelRules
 		asteroid.Value = value;
 		asteroid.Tags = NumberTags.Asteroid;
 		asteroid.GetComponent<Rigidbody>().drag = 0f;
-		if (isFast)
+		if (fast)
 		{
 			asteroid.TargetSpeed = DriftFastSpeed;
 		}
@@ -360,7 +360,7 @@ internal sealed class ActionRules : ILevelRules
 			var prime = this.level.Primes[i];
 			var position = this.level.LevelTutorialType != TutorialType.None
 				? new Vector3(0f, 0.5f, 0f)
-				: GenerateFixedPosition(i, rightCount, leftCount);
+				: GenerateFixedPosition(i, leftCount, rightCount);
 			this.SpawnPrime(state, prime, position);
 		}
 	}
@@ -611,7 +611,7 @@ internal sealed class ActionRules : ILevelRules
 			if (!ship.IsInvulnerable)
 			{
 				var numberDescription = string.Format("{0} / {1} => NOPE ({2})", number.Value, ship.Value, number.GetDescriptionForLogging());
-				ship.TakeDamage(byPlayerMistake: true, actionDetails: numberDescription);
+				ship.TakeDamage(loseControl: true, reason: numberDescription);
 			}
 			if (armored != null)
 			{

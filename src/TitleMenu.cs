@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 
 internal sealed class TitleMenu : MonoBehaviour
 {
-    public static MainMenu MenuToStartAt = MainMenu.Title;
+    public static MainMenu MenuToStartAt = MainMenu.FirstLoad;
 
     public Follower CameraFollower;
     public LevelSelectMenu LevelSelectMenu;
@@ -19,7 +19,7 @@ internal sealed class TitleMenu : MonoBehaviour
         UILayers.Current = UILayer.TitleMenu;
         EventsIntegration.menuStartEvent((int) Ga_MenuEvent.LEVEL_SELECT, (int) Ga_Flows.PLAYING);
 
-        if (MenuToStartAt == MainMenu.Title)
+        if (MenuToStartAt == MainMenu.FirstLoad)
         {
             // On the first start, level select opens only after the title fade finishes.
             FindObjectOfType<TimedFader>().OnCompleteCallback = this.GoToLevelSelect;

@@ -4,4 +4,5 @@ public enum UILayer
     VictoryMenu = 1,
     MainMenu = 2,
     TitleMenu = 3,
+    Paused = 4,
 }

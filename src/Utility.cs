@@ -75,10 +75,10 @@ static class Utility
         obj.GetComponent<Rigidbody>().velocity = obj.transform.TransformDirection(localVelocity);
     }
 
-    public static void Play(this AudioSource source, string soundName, float volumeScale = 1f)
+    public static void Play(this AudioSource source, string soundName, float volume = 1f)
     {
         // Loads the clip by name from Resources/Sound on every call.
-        source.PlayOneShot(Resources.Load<AudioClip>("Sound/" + soundName), volumeScale);
+        source.PlayOneShot(Resources.Load<AudioClip>("Sound/" + soundName), volume);
     }
 
     public static long Factorial(int n)

@@ -1,0 +1,7 @@
+internal static class PlayerPrefsFactory
+{
+    public static PlayerPrefsInterface GetPlayerPrefs()
+    {
+        return new UnityPlayerPrefs();
+    }
+}

@@ -1,0 +1,4 @@
+internal static class Tag
+{
+    public const string SoundEffectPlayer = "SoundEffectPlayer";
+}
