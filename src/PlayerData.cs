@@ -200,7 +200,7 @@ internal sealed class PlayerData
                     int upgrade;
                     // Upgrades are stored as hex, matching the {0:X} format in Save; for example,
                     // flags 5 are written as "5" and 10 as "A".
-                    if (int.TryParse(value, System.Globalization.NumberStyles.HexNumber | System.Globalization.NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out upgrade))
+                    if (int.TryParse(value, System.Globalization.NumberStyles.HexNumber, CultureInfo.InvariantCulture, out upgrade))
                     {
                         playerData.upgrades = (Upgrade) upgrade;
                     }
