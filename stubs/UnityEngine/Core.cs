@@ -222,11 +222,6 @@ namespace UnityEngine
         {
             return Host.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
     }
 
     public class Component : Object
@@ -322,11 +317,6 @@ namespace UnityEngine
                 return null;
             }
             return Host.StartCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Host.StopCoroutines(this);
         }
 
         public static void print(object message)

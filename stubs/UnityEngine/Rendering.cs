@@ -98,14 +98,7 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { Array.Resize(ref positions, Math.Max(0, value)); }
-        }
-
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions[index]; }
 
         // Obsolete in Unity (startColor/endColor replace it), but still called.
         public void SetColors(Color start, Color end)
@@ -232,8 +225,5 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float bounciness;
-        public float dynamicFriction = 0.6f;
-        public float staticFriction = 0.6f;
     }
 }
