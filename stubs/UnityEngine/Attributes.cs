@@ -43,7 +43,7 @@ namespace UnityEngine
 
     public enum ForceMode
     {
-        Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5
+        Acceleration = 5
     }
 
     public enum TouchPhase
