@@ -85,13 +85,13 @@ static class Game
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
-    /// <summary>A tap on the named object where the camera sees it.</summary>
+    /// <summary>A tap on the named object where the camera sees it, aimed again on release as the camera moves.</summary>
     public static void Press(string name)
     {
-        var point = Camera.main.WorldToScreenPoint(Find(name).transform.position);
-        Host.Mouse(point, true);
+        var button = Find(name).transform;
+        Host.Mouse(Camera.main.WorldToScreenPoint(button.position), true);
         Frames(1);
-        Host.Mouse(point, false);
+        Host.Mouse(Camera.main.WorldToScreenPoint(button.position), false);
         Frames(1);
     }
 

@@ -25,19 +25,6 @@ public class MenuTests
         return Game.Find(part).transform.Find(child).GetComponent<TextMesh>().text;
     }
 
-    /// <summary>
-    /// A tap on the named button that keeps to it while the camera travels, since the camera moves
-    /// in real time between the frames of a tap.
-    /// </summary>
-    internal static void Tap(string name)
-    {
-        var button = Game.Find(name).transform;
-        Host.Mouse(Camera.main.WorldToScreenPoint(button.position), true);
-        Game.Frames(1);
-        Host.Mouse(Camera.main.WorldToScreenPoint(button.position), false);
-        Game.Frames(1);
-    }
-
     /// <summary>Waits out the title fade of a first start.</summary>
     static void ToLevelSelect()
     {
@@ -47,8 +34,8 @@ public class MenuTests
     /// <summary>Opens the shop from level select and presses its tutorial panel away.</summary>
     static void OpenShop()
     {
-        Tap("Upgrades");
-        Tap("UpgradeTutorial");
+        Game.Press("Upgrades");
+        Game.Press("UpgradeTutorial");
         Game.Frames(1);
     }
 
@@ -66,7 +53,7 @@ public class MenuTests
         Game.Seconds(1.5f);
         Assert.True(title.color.a > 0.9f);
         // Level select takes no presses while the title shows.
-        Tap("Action1");
+        Game.Press("Action1");
         Assert.Equal("Title", Host.SceneName);
         Assert.Equal("Title", CameraTarget);
 
@@ -98,7 +85,7 @@ public class MenuTests
         ToLevelSelect();
         Assert.Equal(new[] { true, false, true, false, false }, Enumerable.Range(1, 5).Select(i => Shown("Action" + i)));
 
-        Tap("Action3");
+        Game.Press("Action3");
         Assert.Equal("Action", Host.SceneName);
         Assert.True(Game.Logged("LevelStarted: Action3"));
         Game.Frames(1);
@@ -121,7 +108,7 @@ public class MenuTests
         Assert.Equal(shown, Shown("Upgrades"));
         if (shown)
         {
-            Tap("Upgrades");
+            Game.Press("Upgrades");
             Assert.Equal("UpgradeMenu", CameraTarget);
         }
     }
@@ -134,12 +121,12 @@ public class MenuTests
         Assert.False(Shown("ExitPrompt"));
         Game.Key(KeyCode.Escape);
         Assert.True(Shown("ExitPrompt"));
-        Tap("DismissExit");
+        Game.Press("DismissExit");
         Assert.False(Shown("ExitPrompt"));
         Assert.False(Host.QuitRequested);
 
         Game.Key(KeyCode.Escape);
-        Tap("ConfirmExit");
+        Game.Press("ConfirmExit");
         Assert.False(Shown("ExitPrompt"));
         Assert.True(Host.QuitRequested);
     }
@@ -150,11 +137,11 @@ public class MenuTests
         Game.Start();
         PlayerData.Instance.Factrons = 30;
         ToLevelSelect();
-        Tap("Upgrades");
+        Game.Press("Upgrades");
         Assert.True(Shown("UpgradeTutorial"));
         Assert.False(Shown("UpgradeParts"));
         // The panel lies over the shop, so a press on a part only puts the panel away.
-        Tap("BuyHealth");
+        Game.Press("BuyHealth");
         Game.Frames(1);
         Assert.False(Shown("UpgradeTutorial"));
         Assert.True(Shown("UpgradeParts"));
@@ -174,7 +161,7 @@ public class MenuTests
         PlayerData.Instance.Factrons = 80;
         ToLevelSelect();
         OpenShop();
-        Tap("BuyHealth");
+        Game.Press("BuyHealth");
         Assert.Equal(50, PlayerData.Instance.Factrons);
         Assert.Equal("+2 health", PartText("Health", "Description"));
         Assert.Equal("60", PartText("Health", "Cost"));
@@ -182,7 +169,7 @@ public class MenuTests
         Assert.False(Game.Find("Health").transform.Find("Level1/Inactive").gameObject.activeSelf);
         Assert.Equal("50", Counter);
 
-        Tap("BuyHealth");
+        Game.Press("BuyHealth");
         Assert.Equal(50, PlayerData.Instance.Factrons);
         Assert.Equal("+2 health", PartText("Health", "Description"));
         Assert.False(Game.Find("Health").transform.Find("Level2/Active").gameObject.activeSelf);
@@ -199,16 +186,16 @@ public class MenuTests
         foreach (var cost in new[] { "30", "60", "90" })
         {
             Assert.Equal(cost, PartText("Health", "Cost"));
-            Tap("BuyHealth");
+            Game.Press("BuyHealth");
         }
         Assert.Equal("this part is fully upgraded", PartText("Health", "Description"));
         Assert.False(Game.Find("Health").transform.Find("Cost").gameObject.activeSelf);
         // The second ship has a single tier.
-        Tap("BuyDouble");
+        Game.Press("BuyDouble");
         Assert.Equal("this part is fully upgraded", PartText("Double", "Description"));
         Assert.Equal(30, PlayerData.Instance.Factrons);
 
-        Tap("BuyHealth");
+        Game.Press("BuyHealth");
         Assert.Equal(30, PlayerData.Instance.Factrons);
         Assert.Equal(4, Purchases);
     }
@@ -221,14 +208,14 @@ public class MenuTests
         Game.Start();
         PlayerData.Instance.Factrons = 30;
         ToLevelSelect();
-        Tap("Upgrades");
+        Game.Press("Upgrades");
         if (escape)
         {
             Game.Key(KeyCode.Escape);
         }
         else
         {
-            Tap("UpgradesBack");
+            Game.Press("UpgradesBack");
         }
         Assert.Equal("LevelSelect", CameraTarget);
         // Level select hears Escape as well and brings up its exit prompt.

@@ -131,7 +131,7 @@ public class PartsTests
     {
         StartConsole();
         Game.Seconds(2.6f);
-        MenuTests.Tap("Action1");
+        Game.Press("Action1");
         Assert.Equal("Action", Host.SceneName);
         Assert.Contains("LevelStarted: Action1", Output);
 
