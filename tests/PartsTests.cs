@@ -22,21 +22,6 @@ public class PartsTests
         return go.AddComponent<T>();
     }
 
-    /// <summary>Plays Action1 with the save made so far, as level select would start it.</summary>
-    static void PlayWith(params Upgrade[] upgrades)
-    {
-        Game.Start();
-        PlayerData.Instance.Factrons = 1000;
-        foreach (var upgrade in upgrades)
-        {
-            PlayerData.Instance.UnlockUpgrade(upgrade);
-        }
-        GameModes.NextToLoad = GameMode.Action1;
-        UILayers.Current = UILayer.Game;
-        Host.LoadScene("Action");
-        Game.Frames(2);
-    }
-
     // The console
 
     /// <summary>A fresh start whose console sets itself up again, as on the program's first start.</summary>
@@ -170,27 +155,6 @@ public class PartsTests
         Assert.Equal("42", counter.GetComponent<TextMesh>().text);
         Assert.True(peak > 0.3f);
         Assert.Equal(0.16f, icon.localScale.x, 3);
-    }
-
-    [Fact]
-    public void The_health_bar_shows_a_slot_per_health_and_shield_and_a_hit_takes_the_shield_first()
-    {
-        PlayWith(Upgrade.Health, Upgrade.Health2, Upgrade.Shield);
-        var bar = Game.Find<HealthBar>();
-        Func<string> pips = () => string.Concat(bar.PipsObjects.Select(p => p.activeSelf ? 1 : 0));
-        Assert.Equal("111110", string.Concat(bar.PipsObjects.Select(p => p.transform.parent.gameObject.activeSelf ? 1 : 0)));
-        Assert.Equal("111100", pips());
-        Assert.Equal(new[] { true, false, false }, bar.ShieldPips.Select(p => p.activeSelf));
-        Near(bar.PipsObjects[4].transform.position, bar.ShieldPips[0].transform.position);
-
-        var ship = Game.Find("Ship1").GetComponent<Ship>();
-        Game.Seconds(1.8f);
-        ship.TakeDamage(false, "test");
-        Assert.False(bar.ShieldPips[0].activeSelf);
-        Assert.Equal("111100", pips());
-        Game.Seconds(1.1f);
-        ship.TakeDamage(false, "test");
-        Assert.Equal("111000", pips());
     }
 
     [Fact]

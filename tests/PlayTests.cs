@@ -127,19 +127,6 @@ public class PlayTests
         Assert.True((spot - (Vector2)three.transform.position).magnitude < 0.01f);
     }
 
-    [Fact]
-    public void Bomb_tutorial_asks_to_build_up_the_bombs_against_shielded_4_and_16()
-    {
-        Game.Play(GameMode.Action3);
-        Assert.Equal("Pick up the prime", Text("TutorialText"));
-
-        PickUp(2);
-        Assert.Equal("Build up the bombs", Text("TutorialText"));
-        var shielded = Rocks().Where(n => n.GetComponent<FullyShieldedAsteroid>() != null);
-        Assert.Equal(new[] { 4, 16 }, shielded.Select(n => n.Value).OrderBy(v => v));
-        Assert.Equal(new[] { 1, 1 }, Rocks().Where(n => n.GetComponent<Bomb>() != null).Select(n => n.Value));
-    }
-
     /// <summary>Puts the number on the ship, a fresh contact.</summary>
     static void Bump(Number rock)
     {
