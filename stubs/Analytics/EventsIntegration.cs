@@ -3,7 +3,7 @@ using System;
 
 public enum Ga_Buttons
 {
-    LEVEL_SELECT = 0, UPGRADES = 1, UPGRADES_BACK = 2, PAUSE = 3, GAME_OVER = 4, VICTORY = 5
+    LEVEL_SELECT = 0, UPGRADES = 1, UPGRADES_BACK = 2, PAUSE = 3, GAME_OVER = 4
 }
 
 public enum Ga_Flows
