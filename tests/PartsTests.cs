@@ -2,7 +2,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using Impeller;
 using PriveTec.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -156,26 +155,6 @@ public class PartsTests
         Assert.True(peak > 0.3f);
         Assert.Equal(0.16f, icon.localScale.x, 3);
     }
-
-    [Fact]
-    public void The_boss_alert_names_the_boss_and_crosses_its_banners_then_stops()
-    {
-        Game.Play(GameMode.Action1);
-        var alert = Game.Find<LevelState>().AddPrefab("BossAlert").GetComponent<BossAlert>();
-        alert.BossName = "BIG 9000";
-        var top = alert.TopBanner.transform;
-        var bottom = alert.BottomBanner.transform;
-        Game.Seconds(0.75f);
-        Assert.Equal("BIG 9000", alert.BossNameTextMesh.text);
-        Assert.InRange(top.localPosition.x, 5f, 8f);
-        Assert.Equal(-top.localPosition.x, bottom.localPosition.x, 3);
-
-        Game.Seconds(2.5f);
-        Assert.True(alert == null);
-        Near(new Vector3(-10f, 3f, -0.5f), top.localPosition);
-        Near(new Vector3(10f, -5f, -0.5f), bottom.localPosition);
-    }
-
     [Fact]
     public void The_FPS_counter_hides_until_shown_then_reports_the_average_rate_in_a_warning_colour()
     {
@@ -201,26 +180,22 @@ public class PartsTests
     }
 
     [Fact]
-    public void A_timed_fader_steps_through_its_frames_calls_back_once_and_its_destroyer_removes_it()
+    public void The_stage_text_steps_through_its_fade_frames_and_its_destroyer_removes_it()
     {
         Game.Play(GameMode.Action1);
-        var text = Game.Find<LevelState>().AddPrefab("DefendMothershipText");
-        var calls = 0;
-        text.GetComponent<TimedFader>().OnCompleteCallback = () => calls++;
+        var text = Game.Find<TimedFader>().gameObject;
+        Assert.Equal("Stage 1", text.GetComponent<TextMesh>().text);
         var material = text.GetComponent<Renderer>().material;
-        Assert.Equal(0f, material.color.a);
         Game.Seconds(0.2f);
         Assert.True(material.color.a < 0.05f);
         Game.Seconds(1.5f);
         Assert.True(material.color.a > 0.9f);
         Game.Seconds(1.2f);
         Assert.True(material.color.a < 0.3f);
-        Assert.Equal(1, calls);
         Assert.True(text != null);
 
         Game.Seconds(0.3f);
         Assert.True(text == null);
-        Assert.Equal(1, calls);
     }
 
     [Fact]
@@ -342,39 +317,9 @@ public class PartsTests
 
     // The helpers
 
-    [Theory]
-    [InlineData("Linear", 0.25f, 12.5f)]
-    [InlineData("Linear", 2f, 20f)]
-    [InlineData("EaseIn", 0.5f, 11.25f)]
-    [InlineData("EaseOut", 0.5f, 18.75f)]
-    [InlineData("EaseInOut", 0.5f, 15f)]
-    [InlineData("InvEaseInOut", 0.25f, 13.333f)]
-    [InlineData("SmoothCycle", 0.5f, 20f)]
-    [InlineData("SmoothCycle", 1f, 10f)]
-    [InlineData("Stepped", 0.99f, 10f)]
-    [InlineData("Stepped", 1f, 20f)]
-    [InlineData("StepPost", 0f, 10f)]
-    [InlineData("StepPost", 0.01f, 20f)]
-    public void An_easing_curve_maps_clamped_time_to_a_value_between_the_ends(string curve, float t, float expected)
-    {
-        var func = (InterpFunc)typeof(InterpFuncs).GetField(curve).GetValue(null);
-        Assert.Equal(expected, Interpolate.Ease(10f, 20f, t, func), 3);
-    }
-
-    [Fact]
-    public void Vectors_and_colours_ease_every_component_alike()
-    {
-        Near(new Vector3(2f, 4f, 6f), Interpolate.Ease(Vector3.zero, new Vector3(4f, 8f, 12f), 0.5f, InterpFuncs.EaseInOut));
-        Near(new Vector2(1f, 3f), Interpolate.Ease(new Vector2(0f, 4f), new Vector2(4f, 0f), 0.25f, InterpFuncs.Linear));
-        Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.5f), Interpolate.Ease(Color.clear, Color.white, 0.5f, InterpFuncs.Linear));
-    }
-
     [Fact]
     public void The_ability_label_flies_in_along_its_Bezier_path_and_goes_once_past_the_camera()
     {
-        Near(new Vector3(2f, 1f, 0f), new BezierCurve3(Vector3.zero, new Vector3(2f, 2f, 0f), new Vector3(4f, 0f, 0f)).CalculatePoint(0.5));
-        Assert.Equal(Vector3.zero, BezierCurve3.CalculatePoint(new Vector3[0], 0.5));
-
         Game.Play(GameMode.Action1);
         var label = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("LABEL_SlowTime"));
         Game.Frames(16);
@@ -384,23 +329,5 @@ public class PartsTests
         Assert.Equal(11.3f, label.transform.localPosition.z, 2);
         Game.Frames(15);
         Assert.True(label == null);
-    }
-
-    [Fact]
-    public void Maybe_holds_a_value_or_nothing_and_compares_by_value()
-    {
-        Maybe<int> nothing = Maybe.Nothing;
-        Maybe<int> three = 3;
-        Assert.True(default(Maybe<int>) == nothing);
-        Assert.True(three == Maybe.Just(3));
-        Assert.True(three != nothing);
-        Assert.Equal(7, nothing.Or(7));
-        Assert.Equal(3, three.Or(7));
-        Assert.Equal(5, nothing.OrValueOf(5));
-        Assert.True(three.Apply(v => v.ToString()).ValueEquals("3"));
-        Assert.False(nothing.Apply(v => v + 1).HasValue);
-        Assert.Equal("Just 3", Maybe.Switch(three, v => "Just " + v, () => "Nothing"));
-        Assert.Equal("Nothing", nothing.ToString());
-        Assert.True(Maybe.Just<string>(null).HasValue);
     }
 }

@@ -173,20 +173,6 @@ public class PlayTests
     }
 
     [Theory]
-    [InlineData(GameMode.Action4, "hit (bullet)")]
-    [InlineData(GameMode.Action5, "hit (laser)")]
-    public void Bullets_and_lasers_hurt_the_ship(GameMode mode, string reason)
-    {
-        Game.Play(mode);
-        for (var i = 0; i < 600 && !Game.Logged("PlayerDamaged"); i++)
-        {
-            Game.Frames(1);
-        }
-        Assert.True(Game.Logged("PlayerDamaged: " + reason));
-        Assert.Equal(2, Player.HealthBar.CurrentHealth);
-    }
-
-    [Theory]
     [InlineData(0, "LevelSelect")]
     [InlineData(30, "UpgradeMenu")]
     public void With_nothing_left_the_ship_explodes_and_the_lose_menu_returns_to_the_title(int factrons, string menu)

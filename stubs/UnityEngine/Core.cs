@@ -149,11 +149,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string value)
-        {
-            return this.tag == value;
-        }
-
         internal Component AddComponentInternal(Component component)
         {
             component.owner = this;
@@ -250,11 +245,6 @@ namespace UnityEngine
             set { this.owner.tag = value; }
         }
 
-        public bool CompareTag(string value)
-        {
-            return this.owner.tag == value;
-        }
-
         public T GetComponent<T>()
         {
             return this.owner.GetComponent<T>();
@@ -317,11 +307,6 @@ namespace UnityEngine
                 return null;
             }
             return Host.StartCoroutine(this, routine);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -479,11 +464,6 @@ namespace UnityEngine
         {
             var inParent = this.localPosition + this.localRotation * Vector3.Scale(this.localScale, point);
             return this.parentTransform == null ? inParent : this.parentTransform.TransformPoint(inParent);
-        }
-
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return this.TransformPoint(new Vector3(x, y, z));
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)

@@ -134,10 +134,6 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public bool enableEmission { get; set; } = true;
         public float playbackSpeed { get; set; } = 1f;
-        public bool isPlaying { get; private set; }
-
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class Animation : Behaviour
