@@ -52,6 +52,24 @@ internal sealed class LevelSelectMenu : MonoBehaviour
 
         this.UpdateModeButtonsDelegate();
 
+        this.WireDebugButton(this.ResetProfileButton, () =>
+        {
+            Logger.Log(LogEvent.DebugResetProfile, "profile reset");
+            PlayerData.Reset();
+        });
+        this.WireDebugButton(this.AddTenPrimesButton, () => PlayerData.Instance.Factrons += 10);
+        this.WireDebugButton(this.UnlockModeButton, () =>
+        {
+            for (var i = 1; i < ModeButtons.Length; ++i)
+            {
+                if (!PlayerData.Instance.IsModeUnlocked((GameMode)i))
+                {
+                    PlayerData.Instance.UnlockMode((GameMode)i);
+                    break;
+                }
+            }
+        });
+
         if (PlayerData.Instance.IsUpgradeMenuEnabled())
         {
             this.UpgradesButton.OnPressCallback = () =>
@@ -83,6 +101,20 @@ internal sealed class LevelSelectMenu : MonoBehaviour
             // here.
             ExitApplication.SetActive(true);
         }
+    }
+
+    private void WireDebugButton(ButtonPresser button, System.Action action)
+    {
+        button.OnPressCallback = () =>
+        {
+            if (InputBlocked)
+                return;
+
+            Utility.Play(GameObject.FindGameObjectWithTag(Tag.SoundEffectPlayer).GetComponent<AudioSource>(), "UI_ButtonPush", 1f);
+            action();
+            // Level select wires its buttons in Start, so the scene is loaded again to show the change.
+            SceneManager.LoadScene("Title");
+        };
     }
 
     private void UpdateModeButtonsDelegate()

@@ -252,16 +252,19 @@ public class MenuTests
     }
 
     [Fact]
-    public void A_reset_clears_Factrons_modes_and_upgrades_for_good()
+    public void The_reset_button_clears_Factrons_modes_and_upgrades_for_good()
     {
         Game.Start();
         PlayerData.Instance.Factrons = 100;
         PlayerData.Instance.UnlockMode(GameMode.Action2);
         PlayerData.Instance.UnlockUpgrade(Upgrade.Health);
         ToLevelSelect();
-        PlayerData.Reset();
+        Game.Press("ResetProfileButton");
         Game.Frames(1);
+        Assert.True(Game.Logged("DebugResetProfile"));
         Assert.Equal("0", Counter);
+        Assert.False(Shown("Action2"));
+        Assert.False(Shown("Upgrades"));
 
         Game.Start(keepSave: true);
         ToLevelSelect();

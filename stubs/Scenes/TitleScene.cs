@@ -48,6 +48,9 @@ public static partial class Scenes
             menu.ModeButtons[i] = Button("Action" + (i + 1), root.transform, new Vector3(0f, 3f - 1.2f * i, 0f), UILayer.MainMenu);
         }
         menu.UpgradesButton = Button("Upgrades", root.transform, new Vector3(0f, -3.6f, 0f), UILayer.MainMenu);
+        menu.ResetProfileButton = Button("ResetProfileButton", root.transform, new Vector3(-2.6f, -5.2f, 0f), UILayer.MainMenu);
+        menu.AddTenPrimesButton = Button("AddTenPrimesButton", root.transform, new Vector3(0f, -5.2f, 0f), UILayer.MainMenu);
+        menu.UnlockModeButton = Button("UnlockModeButton", root.transform, new Vector3(2.6f, -5.2f, 0f), UILayer.MainMenu);
 
         // Nearer the camera than the mode buttons, so it takes the presses while it is shown.
         menu.ExitApplication = Make("ExitPrompt", root.transform, new Vector3(0f, 0f, -1f));
