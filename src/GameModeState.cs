@@ -17,6 +17,7 @@ internal sealed class GameModeState : MonoBehaviour
     LevelState currentLevel;
     LevelState lastAddedLevel;
     LevelState completedLevel;
+    LevelState leftLevel;
 
     void Start()
     {
@@ -58,6 +59,11 @@ internal sealed class GameModeState : MonoBehaviour
                 this.StartLevel(this.lastAddedLevel);
             }
         }
+        if (this.leftLevel != null && this.CameraFollower.HasReachedTarget)
+        {
+            this.leftLevel.gameObject.SetActive(false);
+            this.leftLevel = null;
+        }
     }
 
     /// <summary>
@@ -75,10 +81,13 @@ internal sealed class GameModeState : MonoBehaviour
 
     void StartLevel(LevelState levelState)
     {
-        if (this.currentLevel != null)
+        // The stage that is left keeps running, so its last kills pay their rewards, until the
+        // camera reaches the new one.
+        if (this.leftLevel != null)
         {
-            this.currentLevel.gameObject.SetActive(false);
+            this.leftLevel.gameObject.SetActive(false);
         }
+        this.leftLevel = this.currentLevel;
         this.currentLevel = levelState;
         // The ships and HUD ride on GameUIFollower, so they move into the new play area too.
         this.CameraFollower.Target = levelState.transform;

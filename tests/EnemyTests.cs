@@ -9,7 +9,7 @@ public class EnemyTests
     {
         get
         {
-            return Object.FindObjectsOfType<LevelState>().First(level => level.gameObject.activeSelf);
+            return Game.Stage;
         }
     }
 

@@ -80,6 +80,12 @@ static class Game
             .SelectMany(root => root.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
     }
 
+    /// <summary>The stage in play: the one the camera goes to.</summary>
+    public static LevelState Stage
+    {
+        get { return Find<GameModeState>().CameraFollower.Target.GetComponent<LevelState>(); }
+    }
+
     public static T Find<T>() where T : UnityEngine.Object
     {
         return UnityEngine.Object.FindObjectOfType<T>();

@@ -28,12 +28,12 @@ public class PlayTests
 
     internal static Number[] Rocks()
     {
-        return Game.Find<LevelState>().Numbers.Where(n => n.Tags.HasFlag(NumberTags.Asteroid)).ToArray();
+        return Game.Stage.Numbers.Where(n => n.Tags.HasFlag(NumberTags.Asteroid)).ToArray();
     }
 
     internal static Number PrimeOnField(int value)
     {
-        return Game.Find<LevelState>().Numbers.First(n => n.Tags == NumberTags.PowerUp && n.Value == value);
+        return Game.Stage.Numbers.First(n => n.Tags == NumberTags.PowerUp && n.Value == value);
     }
 
     internal static void PickUp(int prime)
@@ -81,7 +81,7 @@ public class PlayTests
     public void Tutorial_stage_guides_dividing_pays_Factrons_for_primes_and_winning_starts_the_next_stage()
     {
         Game.Play(GameMode.Action1);
-        var level = Game.Find<LevelState>();
+        var level = Game.Stage;
         Assert.Equal("Pick up the prime", Text("TutorialText"));
         Assert.Empty(Rocks());
 
@@ -103,8 +103,11 @@ public class PlayTests
         Slice(sixteen, () => sixteen == null);
         Game.Seconds(1.1f);
         Assert.Equal(2, PlayerData.Instance.Factrons);
+        // The won stage goes once the camera reaches the next.
+        Assert.True(level.gameObject.activeSelf);
+        Game.RealSeconds(1.5f);
         Assert.False(level.gameObject.activeSelf);
-        var next = Game.Find<LevelState>();
+        var next = Game.Stage;
         Assert.Equal(new[] { 2, 3 }, next.Numbers.Where(n => n.Tags == NumberTags.PowerUp).Select(n => n.Value).OrderBy(v => v));
         Assert.Equal(-1, Player.Value);
         Assert.False(Game.Find("VictoryMenu").activeSelf);
@@ -134,6 +137,26 @@ public class PlayTests
         Game.Frames(1);
         rock.transform.position = Player.FirstShip.transform.position;
         Game.Frames(1);
+    }
+
+    [Fact]
+    public void A_kill_made_just_before_an_earlier_kill_wins_the_stage_still_pays_its_reward()
+    {
+        Game.Play(GameMode.Action1);
+        var level = Game.Stage;
+        PickUp(2);
+        var four = Rocks().Single(n => n.Value == 4);
+        var sixteen = Rocks().Single(n => n.Value == 16);
+        Slice(four, () => four == null);
+        // The second kill comes after the first kill's coins, before its check for the win.
+        Game.Touch(level.transform.position);
+        Game.Seconds(0.5f);
+        sixteen.Value = 6;
+        sixteen.transform.position = Player.FirstShip.transform.position + new Vector3(0f, 1.5f, 0f);
+        Slice(sixteen, () => sixteen == null);
+        Game.Seconds(1.2f);
+        Assert.True(level.IsWon);
+        Assert.Equal(2, PlayerData.Instance.Factrons);
     }
 
     [Fact]
@@ -199,7 +222,7 @@ public class PlayTests
         PlayWith(GameMode.Action1, 7);
         for (var stage = 0; stage < 4; stage++)
         {
-            Game.Find<LevelState>().IsWon = true;
+            Game.Stage.IsWon = true;
             Game.Frames(1);
         }
         Game.RealSeconds(1f);
