@@ -789,8 +789,8 @@ internal sealed class ActionRules : ILevelRules
 		{
 			yield break;
 		}
-		yield return new WaitForSeconds(0.5f);
 		this.state = DefenseState.ZeroSpawned;
+		yield return new WaitForSeconds(0.5f);
 		this.DisplayText(state, "HA HA HA!");
 		this.ships.First().GetComponent<AudioSource>().Play("BossLaugh");
 		yield return new WaitForSeconds(2f);

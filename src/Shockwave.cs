@@ -37,7 +37,7 @@ public class Shockwave : MonoBehaviour
 
             if (this.elapsedTime >= Shockwave.MaximumLife)
             {
-                DestroyObject(this);
+                DestroyObject(this.gameObject);
             }
         }
         else

@@ -265,7 +265,10 @@ public class EnemyTests
         Assert.StartsWith("Pillar", one.transform.parent.name);
         Chase(one.transform, () => Ship.Value == 1);
         Game.Touch(boss.transform.position);
-        Game.Seconds(1.5f);
+        Game.Seconds(0.8f);
+        // A second pass through the boss within half a second of the first raises no second 0.
+        Ship.transform.position = boss.transform.position + new Vector3(-1.5f, 0f, 0f);
+        Game.Seconds(0.7f);
         Assert.Equal("HA HA HA!", Dialog);
         Game.Seconds(2.5f);
         Assert.Equal("OH NO... WHAT IS THAT!?", Dialog);

@@ -103,6 +103,22 @@ public class UpgradePlayTests
         Assert.False(button.Pressable);
     }
 
+    [Fact]
+    public void A_spent_shockwave_goes_whole_and_takes_no_taps_meant_for_the_HUD()
+    {
+        PlayTests.PlayWith(GameMode.Action1, 0, Upgrade.Bomb);
+        PlayTests.PickUp(2);
+        Game.Touch(Game.Find("PauseButton").transform.position);
+        Game.Seconds(1f);
+        Host.Lift(0);
+        Game.Frames(1);
+        Game.Press("FactorBomb");
+        Game.Seconds(Shockwave.MaximumLife + 0.1f);
+        Assert.Null(Game.Find("Shockwave(Clone)"));
+        Game.Press("PauseButton");
+        Assert.True(Game.Find("PauseMenu").activeSelf);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
