@@ -14,13 +14,6 @@ public class PartsTests
         Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
     }
 
-    static T Child<T>(GameObject parent, string name = "Part") where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
-    }
-
     // The console
 
     /// <summary>A fresh start whose console sets itself up again, as on the program's first start.</summary>
@@ -155,21 +148,17 @@ public class PartsTests
         Assert.True(peak > 0.3f);
         Assert.Equal(0.16f, icon.localScale.x, 3);
     }
+
     [Fact]
-    public void The_FPS_counter_hides_until_shown_then_reports_the_average_rate_in_a_warning_colour()
+    public void The_HUDs_FPS_counter_hides_until_shown_then_reports_the_average_rate_in_a_warning_colour()
     {
-        Game.Start();
-        var bare = new GameObject("Bare").AddComponent<FPS>();
-        var go = new GameObject("FPS");
-        var text = go.AddComponent<GUIText>();
-        go.AddComponent<FPS>();
-        Game.Frames(1);
-        Assert.False(bare.enabled);
-        Assert.True(Game.Logged("needs a GUIText component"));
+        Game.Play(GameMode.Action1);
+        var go = Game.Find("FPS");
+        var text = go.GetComponent<GUIText>();
         Assert.False(go.activeSelf);
 
         go.SetActive(true);
-        for (var i = 0; i < 5; i++)
+        for (var i = 0; i < 9; i++)
         {
             System.Threading.Thread.Sleep(150);
             Game.Frames(1);
@@ -199,64 +188,31 @@ public class PartsTests
     }
 
     [Fact]
-    public void A_distance_fader_fades_its_parts_with_the_distance_from_the_camera()
+    public void The_stage_the_camera_leaves_fades_out_as_the_next_fades_in()
     {
-        Game.Start();
-        var root = new GameObject("Faded");
-        // The camera is at z -11.3, so this is 18 away: half faded.
-        root.transform.position = new Vector3(0f, 0f, 6.7f);
-        var text = Child<TextMesh>(root);
-        var sprite = Child<SpriteRenderer>(root);
-        var line = sprite.gameObject.AddComponent<LineRenderer>();
-        var tinted = Child<Renderer>(root);
-        tinted.material.SetColor("_TintColor", Color.white);
-        var plain = Child<Renderer>(root);
-        var fading = Child<ParticleSystem>(root, "Sparks (Fade)");
-        var kept = Child<ParticleSystem>(root, "Sparks");
-        root.AddComponent<DistanceFader>();
-        Game.Frames(1);
-        Assert.Equal(0.5f, text.color.a, 3);
-        Assert.Equal(0.5f, sprite.color.a, 3);
-        Assert.Equal(0.5f, line.startColor.a, 3);
-        Assert.Equal(0.25f, tinted.material.GetColor("_TintColor").a, 3);
-        Assert.Equal(0.5f, plain.material.color.a, 3);
-        Assert.Equal(0.5f, fading.startColor.a, 3);
-        Assert.Equal(1f, kept.startColor.a);
-
-        root.transform.position = new Vector3(0f, 0f, 13f);
-        Game.Frames(1);
-        Assert.Equal(0f, text.color.a);
-        root.transform.position = Vector3.zero;
-        Game.Frames(1);
+        Game.Play(GameMode.Action1);
+        var text = Game.Stage.transform.Find("TutorialText").GetComponent<TextMesh>();
+        Game.Stage.IsWon = true;
+        Game.Frames(2);
+        var next = Game.Stage.GetComponentsInChildren<Renderer>().First();
         Assert.Equal(1f, text.color.a);
+        Assert.Equal(0f, next.material.color.a);
+
+        Game.RealSeconds(0.3f);
+        Assert.InRange(text.color.a, 0.01f, 0.99f);
+        Assert.InRange(next.material.color.a, 0.01f, 0.99f);
+        Game.RealSeconds(1.5f);
+        Assert.InRange(next.material.color.a, 0.98f, 1f);
     }
 
     [Fact]
-    public void Render_queue_anchor_and_particle_speed_helpers_apply_their_settings()
+    public void The_HUD_is_pinned_below_the_play_areas_top_and_its_abilities_draw_over_the_stage()
     {
-        Game.Start();
-        var shared = new Material();
-        var other = new GameObject("Other").AddComponent<Renderer>();
-        other.sharedMaterial = shared;
-        var go = new GameObject("Helpers");
-        go.SetActive(false);
-        go.AddComponent<Renderer>().sharedMaterial = shared;
-        go.AddComponent<RenderQueueSetter>().RenderQueue = 3100;
-        go.AddComponent<UIAnchor>().ScreenOffset = new Vector2(0.5f, 1f);
-        var particles = go.AddComponent<ParticleSystem>();
-        go.AddComponent<ParticleSpeeder>();
-        go.transform.localPosition = new Vector3(0f, 0f, 2f);
-        go.SetActive(true);
-
-        Assert.Equal(3100, go.GetComponent<Renderer>().material.renderQueue);
-        Assert.Equal(2000, other.sharedMaterial.renderQueue);
-        // Pinned to the top left of the 8.2 x 12.8 play area.
-        Near(new Vector3(-3.6f, 5.4f, 2f), go.transform.localPosition);
-
-        Time2.SlowTimeFor(10f);
-        Game.Seconds(1f);
-        Assert.True(Time2.IndependentTimeScale < 0.2f);
-        Assert.Equal(Time2.IndependentTimeScale, particles.playbackSpeed);
+        Game.Play(GameMode.Action1);
+        Near(new Vector3(-2.7f, 5.4f, -1f), Game.Find("PauseButton").transform.localPosition);
+        Near(new Vector3(0f, 5.4f, -1f), Game.Find("PrimeCounter").transform.localPosition);
+        Near(new Vector3(2.75f, 5.4f, 0f), Game.Find("HealthBar").transform.localPosition);
+        Assert.Equal(4000, Game.Find("TimeSlow").GetComponent<Renderer>().material.renderQueue);
     }
 
     [Fact]

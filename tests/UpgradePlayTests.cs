@@ -54,6 +54,7 @@ public class UpgradePlayTests
         Game.Press("TimeSlow");
         Game.Seconds(1f);
         Assert.InRange(Time2.IndependentTimeScale, 0.099f, 0.11f);
+        Assert.InRange(Game.Find("Trail").GetComponent<ParticleSystem>().playbackSpeed, 0.099f, 0.11f);
         Assert.Equal(cooldown, label.text);
         Assert.False(button.Pressable);
 

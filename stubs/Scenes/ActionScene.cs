@@ -31,8 +31,9 @@ public static partial class Scenes
         uiFollower.Target = state.transform;
         gameModeState.GameUIFollower = uiFollower;
         BuildPlayer(ui.transform);
-        Counter(ui.transform, new Vector3(0f, 5.4f, HudZ));
-        gameModeState.PauseButton = Button("PauseButton", ui.transform, new Vector3(-2.7f, 5.4f, HudZ), UILayer.Game, new Vector3(1f, 0.8f, 0.2f));
+        Anchored(Counter(ui.transform, new Vector3(0f, 0f, HudZ)), 4.1f);
+        gameModeState.PauseButton = Anchored(Button("PauseButton", ui.transform, new Vector3(0f, 0f, HudZ), UILayer.Game, new Vector3(1f, 0.8f, 0.2f)), 1.4f);
+        Add<FPS>(Add<GUIText>(Make("FPS", ui.transform, new Vector3(0f, 0f, HudZ))).gameObject);
 
         BuildMothership();
         SoundEffectPlayerAndClock();
@@ -103,14 +104,23 @@ public static partial class Scenes
     {
         var button = Button(name, parent, new Vector3(x, 4.7f, HudZ), UILayer.Game, new Vector3(1f, 0.8f, 0.2f));
         Add<Renderer>(button.gameObject);
+        // Drawn in the overlay queue, over the stage.
+        Add<RenderQueueSetter>(button.gameObject).RenderQueue = 4000;
         return button.gameObject;
+    }
+
+    /// <summary>Pins a HUD item a distance x from the play area's left edge, one unit below its top edge.</summary>
+    static T Anchored<T>(T component, float x) where T : Component
+    {
+        Add<UIAnchor>(component.gameObject).ScreenOffset = new Vector2(x, 1f);
+        return component;
     }
 
     /// <summary>Pips sit in frames, as HealthBar shows or hides the frame of each pip.</summary>
     static HealthBar BuildHealthBar(Transform parent)
     {
-        var root = Make("HealthBar", parent, new Vector3(2.75f, 5.4f, HudZ));
-        var bar = Add<HealthBar>(root);
+        var root = Make("HealthBar", parent, new Vector3(0f, 0f, HudZ));
+        var bar = Anchored(Add<HealthBar>(root), 6.85f);
         bar.PipsObjects = new GameObject[6];
         for (var i = 0; i < bar.PipsObjects.Length; i++)
         {
@@ -133,7 +143,7 @@ public static partial class Scenes
         ship.HealthBar = player.HealthBar;
         ship.ValueDisplay = player.ValueDisplay;
         ship.EngineLoop = Sprite("EngineLoop", go.transform, new Vector3(-0.3f, 0f, 0f));
-        ship.TrailParticles = Add<ParticleSystem>(Make("Trail", go.transform, new Vector3(-0.3f, 0f, 0f)));
+        ship.TrailParticles = Particles(Make("Trail", go.transform, new Vector3(-0.3f, 0f, 0f)));
         Add<Renderer>(go);
         Add<Rigidbody>(go).drag = 0f;
         Add<SphereCollider>(go).radius = 0.3f;

@@ -31,6 +31,8 @@ public static partial class Scenes
         level.ExtantBounds = Box("ExtantBounds", root.transform, Vector3.zero, new Vector3(width + 3f, height + 3f, 4f), trigger: true, layer: 2);
         level.CentralCollider = Box("CentralCollider", root.transform, Vector3.zero, new Vector3(2f, 2f, 2f), trigger: true, layer: 2);
         Text("TutorialText", root.transform, new Vector3(0f, 3f, 0f), active: false);
+        // Stages sit 30 units apart: the one the camera leaves fades out, the next fades in.
+        Add<DistanceFader>(root);
         return root;
     }
 
@@ -94,8 +96,8 @@ public static partial class Scenes
         shooter.LaserRight = Add<LineRenderer>(Make("LaserRight", shooter.ObjectToRotate, new Vector3(0.35f, 0f, 0f)));
         shooter.LaserLeft = Add<LineRenderer>(Make("LaserLeft", shooter.ObjectToRotate, new Vector3(-0.35f, 0f, 0f)));
         shooter.LaserLeft.transform.localEulerAngles = new Vector3(0f, 0f, 180f);
-        shooter.LaserRightParticles = Add<ParticleSystem>(Make("LaserRightParticles", shooter.LaserRight.transform));
-        shooter.LaserLeftParticles = Add<ParticleSystem>(Make("LaserLeftParticles", shooter.LaserLeft.transform));
+        shooter.LaserRightParticles = Particles(Make("LaserRightParticles", shooter.LaserRight.transform));
+        shooter.LaserLeftParticles = Particles(Make("LaserLeftParticles", shooter.LaserLeft.transform));
         return number.gameObject;
     }
 
@@ -241,7 +243,14 @@ public static partial class Scenes
 
     static GameObject BuildParticles(string name, float lifetime)
     {
-        return WithTimedDestroyer(Add<ParticleSystem>(Make(name)), lifetime).gameObject;
+        return WithTimedDestroyer(Particles(Make(name)), lifetime).gameObject;
+    }
+
+    /// <summary>A particle system that plays slower in slow time.</summary>
+    static ParticleSystem Particles(GameObject go)
+    {
+        Add<ParticleSpeeder>(go);
+        return Add<ParticleSystem>(go);
     }
 
     static GameObject BuildShipExplosion()
