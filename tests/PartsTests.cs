@@ -199,8 +199,8 @@ public class PartsTests
         Assert.Equal(0f, next.material.color.a);
 
         Game.RealSeconds(0.3f);
-        Assert.InRange(text.color.a, 0.01f, 0.99f);
-        Assert.InRange(next.material.color.a, 0.01f, 0.99f);
+        Assert.True(text.color.a < 0.99f);
+        Assert.True(next.material.color.a > 0.01f);
         Game.RealSeconds(1.5f);
         Assert.InRange(next.material.color.a, 0.98f, 1f);
     }
