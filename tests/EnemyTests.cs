@@ -104,6 +104,16 @@ public class EnemyTests
         Assert.True(shielded[1] != null);
         Assert.Equal(2, PlayerData.Instance.Factrons);
         Assert.Equal("1", bomb.Label.text);
+
+        // A bomb that reaches the value while already touching its target breaks it too.
+        var level = Level;
+        bomb.Value = 8;
+        bomb.transform.localPosition = new Vector3(0f, -2f, 0f);
+        shielded[1].transform.position = bomb.transform.position + new Vector3(0f, 0.5f, 0f);
+        Chase(bomb.transform, () => bomb.Value == 16);
+        Game.Seconds(1.1f);
+        Assert.True(shielded[1] == null);
+        Assert.True(level.IsWon);
     }
 
     [Theory]
