@@ -18,6 +18,7 @@ internal sealed class GameModeState : MonoBehaviour
     LevelState lastAddedLevel;
     LevelState completedLevel;
     LevelState leftLevel;
+    float leftLevelEndsAt;
 
     void Start()
     {
@@ -59,7 +60,7 @@ internal sealed class GameModeState : MonoBehaviour
                 this.StartLevel(this.lastAddedLevel);
             }
         }
-        if (this.leftLevel != null && this.CameraFollower.HasReachedTarget)
+        if (this.leftLevel != null && Time.time > this.leftLevelEndsAt)
         {
             this.leftLevel.gameObject.SetActive(false);
             this.leftLevel = null;
@@ -81,13 +82,15 @@ internal sealed class GameModeState : MonoBehaviour
 
     void StartLevel(LevelState levelState)
     {
-        // The stage that is left keeps running, so its last kills pay their rewards, until the
-        // camera reaches the new one.
+        // The stage that is left keeps running for 3 s of game time, so a pause holds it: long
+        // enough for its last kills' coins and win checks (1 s) and for a lose sequence already
+        // started to show the lose menu (2 s, 2.5 s for a lost defense).
         if (this.leftLevel != null)
         {
             this.leftLevel.gameObject.SetActive(false);
         }
         this.leftLevel = this.currentLevel;
+        this.leftLevelEndsAt = Time.time + 3f;
         this.currentLevel = levelState;
         // The ships and HUD ride on GameUIFollower, so they move into the new play area too.
         this.CameraFollower.Target = levelState.transform;

@@ -51,7 +51,7 @@ public class EnemyTests
     }
 
     /// <summary>Steps frames until the check holds (for at most the given frames).</summary>
-    static void Await(System.Func<bool> done, int frames)
+    internal static void Await(System.Func<bool> done, int frames)
     {
         for (var i = 0; i < frames && !done(); i++)
         {

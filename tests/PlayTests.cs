@@ -103,9 +103,9 @@ public class PlayTests
         Slice(sixteen, () => sixteen == null);
         Game.Seconds(1.1f);
         Assert.Equal(2, PlayerData.Instance.Factrons);
-        // The won stage goes once the camera reaches the next.
+        // The won stage goes 3 s after the next one starts.
         Assert.True(level.gameObject.activeSelf);
-        Game.RealSeconds(1.5f);
+        Game.Seconds(3f);
         Assert.False(level.gameObject.activeSelf);
         var next = Game.Stage;
         Assert.Equal(new[] { 2, 3 }, next.Numbers.Where(n => n.Tags == NumberTags.PowerUp).Select(n => n.Value).OrderBy(v => v));
@@ -154,9 +154,34 @@ public class PlayTests
         sixteen.Value = 6;
         sixteen.transform.position = Player.FirstShip.transform.position + new Vector3(0f, 1.5f, 0f);
         Slice(sixteen, () => sixteen == null);
+        // A pause at the stage change holds the stage that is left, however long it lasts.
+        EnemyTests.Await(() => Game.Stage != level, 60);
+        Host.Lift(0);
+        Game.Key(KeyCode.Escape);
+        Game.RealSeconds(1.5f);
+        Game.Press("PauseBack");
         Game.Seconds(1.2f);
         Assert.True(level.IsWon);
         Assert.Equal(2, PlayerData.Instance.Factrons);
+    }
+
+    [Fact]
+    public void A_ship_destroyed_after_the_last_kill_before_the_win_still_gets_the_lose_menu()
+    {
+        Game.Play(GameMode.Action1);
+        PickUp(2);
+        var four = Rocks().Single(n => n.Value == 4);
+        var sixteen = Rocks().Single(n => n.Value == 16);
+        Slice(four, () => four == null);
+        sixteen.Value = 6;
+        Game.Seconds(1.2f);
+        Player.HealthBar.CurrentHealth = 1;
+        Slice(sixteen, () => sixteen == null);
+        Game.Stage.AddPrefab("Bullet", Game.Stage.transform.InverseTransformPoint(Player.FirstShip.transform.position));
+        Game.RealSeconds(2.5f);
+        Assert.True(Game.Logged("LevelEnded: lost (player ship destroyed)"));
+        Assert.True(Game.Find("LoseMenu").activeSelf);
+        Assert.Equal("You reached lvl 1!", Text("StageReached"));
     }
 
     [Fact]
