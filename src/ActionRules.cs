@@ -805,6 +805,7 @@ internal sealed class ActionRules : ILevelRules
 		{
 			yield break;
 		}
+		this.state = DefenseState.PlayVictoryAnimation;
 		foreach (var ship in this.ships)
 		{
 			ship.IsPlayerControllable = false;
@@ -812,7 +813,6 @@ internal sealed class ActionRules : ILevelRules
 		}
 		yield return new WaitForSeconds(0.5f);
 		this.finalBoss.IsGlitching = true;
-		this.state = DefenseState.PlayVictoryAnimation;
 		this.DisplayText(state, "<UNINTELLIGIBLE>", true);
 		state.GameModeState.GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sound/BossGlitching");
 		state.GameModeState.GetComponent<AudioSource>().Play();

@@ -285,9 +285,17 @@ public class EnemyTests
         var zero = Level.Numbers.Single(n => n.Value == 0);
         Chase(zero.transform, () => Ship.Value == 0);
         Game.Touch(boss.transform.position);
-        Game.Seconds(3.5f);
+        Await(() => !Ship.IsPlayerControllable, 60);
+        // Touching the boss again with the 0 within half a second starts no second victory.
+        var onBoss = Ship.transform.position;
+        Ship.transform.position = onBoss + new Vector3(-3f, 0f, 0f);
+        Game.Seconds(0.2f);
+        Ship.transform.position = onBoss;
+        Game.Seconds(3.1f);
         Assert.Equal("ERROR: CANNOT DIVIDE BY ZERO", Dialog);
-        Game.Seconds(6f);
+        Game.Seconds(1.5f);
+        Assert.Single(Level.GetComponentsInChildren<ParticleSystem>(), p => p.name.StartsWith("ShockwaveExplosion"));
+        Game.Seconds(4.5f);
         Assert.True(Game.Logged("LevelEnded: won (final boss)"));
         Assert.True(Game.Find("VictoryMenu").activeSelf);
     }
