@@ -32,8 +32,8 @@ internal sealed class LevelSelectMenu : MonoBehaviour
          PaywallActive = false;
 
         //Exiting the app is only allowed on Android
-        if (Application.platform != RuntimePlatform.Android)
-            ExitApplicationAllowed = false;
+        if (Application.platform == RuntimePlatform.Android)
+            ExitApplicationAllowed = true;
 
         ExitApplication.SetActive(false);
 
@@ -95,10 +95,8 @@ internal sealed class LevelSelectMenu : MonoBehaviour
     private void Update()
     {
         //Pressing 'escape' brings up the alert to exit the app
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (ExitApplicationAllowed && Input.GetKeyDown(KeyCode.Escape))
         {
-            // Brings up the exit prompt on every platform; ExitApplicationAllowed is not checked
-            // here.
             ExitApplication.SetActive(true);
         }
     }

@@ -24,8 +24,8 @@ internal class UpgradeMenu : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Escape returns to level select even while input is blocked.
-        if (Input.GetKeyDown(KeyCode.Escape))
+        // While the camera shows this menu, Escape returns to level select even while input is blocked.
+        if (Input.GetKeyDown(KeyCode.Escape) && Camera.main.GetComponent<Follower>().Target == this.transform)
         {
             ReturnToLevelSelect();
         }

@@ -33,6 +33,7 @@ static class Game
         PlayerData.ClearCache();
         TitleMenu.MenuToStartAt = MainMenu.FirstLoad;
         Time2.IndependentTimeScale = 1f;
+        Application.platform = RuntimePlatform.LinuxPlayer;
         typeof(Time2).GetField("slowTimeRemaining", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
         UnityEngine.Random.InitState(7);
         Logs.Clear();

@@ -117,6 +117,7 @@ public class MenuTests
     public void Escape_brings_the_exit_prompt_which_dismiss_hides_and_confirm_quits()
     {
         Game.Start();
+        Application.platform = RuntimePlatform.Android;
         ToLevelSelect();
         Assert.False(Shown("ExitPrompt"));
         Game.Key(KeyCode.Escape);
@@ -218,8 +219,8 @@ public class MenuTests
             Game.Press("UpgradesBack");
         }
         Assert.Equal("LevelSelect", CameraTarget);
-        // Level select hears Escape as well and brings up its exit prompt.
-        Assert.Equal(escape, Shown("ExitPrompt"));
+        // Level select hears Escape as well, but brings up its exit prompt only on Android.
+        Assert.False(Shown("ExitPrompt"));
     }
 
     [Fact]
