@@ -50,15 +50,6 @@ public class EnemyTests
         }
     }
 
-    /// <summary>Steps frames until the check holds (for at most the given frames).</summary>
-    internal static void Await(System.Func<bool> done, int frames)
-    {
-        for (var i = 0; i < frames && !done(); i++)
-        {
-            Game.Frames(1);
-        }
-    }
-
     /// <summary>Keeps the finger on a point of the stage, so the ship flies there and stays.</summary>
     static void Hold(float x, float y, float seconds)
     {
@@ -197,7 +188,7 @@ public class EnemyTests
         Hold(-3.5f, -5.5f, 11.7f);
         Assert.Equal(0, Bullets);
         Assert.Equal("2", bomb.Label.text);
-        Await(() => bomb.Value == 1, 15);
+        Game.Await(() => bomb.Value == 1, 15);
         Assert.Equal(12, Bullets);
         Assert.InRange(bomb.transform.localPosition.magnitude, 8.9f, 9.1f);
         Game.Frames(1);
@@ -285,7 +276,7 @@ public class EnemyTests
         var zero = Level.Numbers.Single(n => n.Value == 0);
         Chase(zero.transform, () => Ship.Value == 0);
         Game.Touch(boss.transform.position);
-        Await(() => !Ship.IsPlayerControllable, 60);
+        Game.Await(() => !Ship.IsPlayerControllable, 60);
         // Touching the boss again with the 0 within half a second starts no second victory.
         var onBoss = Ship.transform.position;
         Ship.transform.position = onBoss + new Vector3(-3f, 0f, 0f);

@@ -59,6 +59,15 @@ static class Game
         Assert.Empty(Host.Exceptions);
     }
 
+    /// <summary>Steps frames until the check holds (for at most the given frames).</summary>
+    public static void Await(Func<bool> done, int frames)
+    {
+        for (var i = 0; i < frames && !done(); i++)
+        {
+            Frames(1);
+        }
+    }
+
     public static void Seconds(float seconds)
     {
         Frames((int)Math.Ceiling(seconds * 30f));

@@ -155,7 +155,7 @@ public class PlayTests
         sixteen.transform.position = Player.FirstShip.transform.position + new Vector3(0f, 1.5f, 0f);
         Slice(sixteen, () => sixteen == null);
         // A pause at the stage change holds the stage that is left, however long it lasts.
-        EnemyTests.Await(() => Game.Stage != level, 60);
+        Game.Await(() => Game.Stage != level, 60);
         Host.Lift(0);
         Game.Key(KeyCode.Escape);
         Game.RealSeconds(1.5f);
