@@ -703,14 +703,14 @@ internal sealed class ActionRules : ILevelRules
 				// Picks an angle between 1.75π and 2.25π (right side) or 0.75π and 1.25π (left
 				// side). The bomb is placed 9 units out and fired back toward the centre, which
 				// needs TargetSpeed to have a value.
-				orientation = (1.75f + UnityEngine.Random.Range(0, 0.5f)) * 3.1415927f;
+				orientation = (1.75f + UnityEngine.Random.Range(0, 0.5f)) * Mathf.PI;
 			}
 			else
 			{
-				orientation = (0.75f + UnityEngine.Random.Range(0, 0.5f)) * 3.1415927f;
+				orientation = (0.75f + UnityEngine.Random.Range(0, 0.5f)) * Mathf.PI;
 			}
 			number.transform.localPosition = new Vector3(Mathf.Cos(orientation), Mathf.Sin(orientation), 0f) * 9f;
-			var dir = number.transform.parent.TransformDirection(Mathf.Cos(orientation + 3.1415927f), Mathf.Sin(orientation + 3.1415927f), 0f) * 0.1f;
+			var dir = number.transform.parent.TransformDirection(Mathf.Cos(orientation + Mathf.PI), Mathf.Sin(orientation + Mathf.PI), 0f) * 0.1f;
 			number.GetComponent<Rigidbody>().velocity = dir.normalized * number.GetComponent<Number>().TargetSpeed.Value * Time2.IndependentTimeScale;
 			foreach (var bound in state.Bounds)
 			{
