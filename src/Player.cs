@@ -50,7 +50,7 @@ public class Player : MonoBehaviour
             {				
 				Utility.Play(GameObject.FindGameObjectWithTag("SoundEffectPlayer").GetComponent<AudioSource>(), "UI_ButtonPush", 1f);
 
-				Time2.SlowTimeFor(10f);
+				Time2.SlowTimeFor(Ship.TimeSlowDuration);
 
 				// These checks run in order, so the best unlocked tier wins: 60, then 45, then 30
 				// seconds.

@@ -10,7 +10,7 @@ internal class TimeSlowText : MonoBehaviour
         new Vector3(0, 0, 80),
         new Vector3(0, 0, 14),
         new Vector3(0, 0, 14),
-        new Vector3(0, 0, 11.3f),
+        new Vector3(0, 0, Platform.CameraOffsetFromPlayfield),
     };
 
     private float angularVelocity;
