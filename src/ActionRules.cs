@@ -240,9 +240,8 @@ internal sealed class ActionRules : ILevelRules
 			// passes each value has exactly n+1 prime factors.
 			for (int i = 1; i < this.level.FactorCount; i++)
 			{
-				var generationLimit = composites;
 				var newComposites = new HashSet<int>();
-				foreach (var composite in generationLimit)
+				foreach (var composite in composites)
 				{
 					foreach (var prime in this.level.Primes)
 					{

@@ -107,8 +107,8 @@ public class HealthBar : MonoBehaviour
 
         if(Platform.Current.Platform == GamePlatform.Android)
         {
-            float x = (float)UnityEngine.Screen.width;
-            float y = (float)UnityEngine.Screen.height;
+            float x = UnityEngine.Screen.width;
+            float y = UnityEngine.Screen.height;
             float ratio = x/y;
             // Android screens at exactly 0.5 match neither branch and keep the default layout.
             if(ratio > 0.5f && ratio < 0.7f)

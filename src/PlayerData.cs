@@ -86,8 +86,8 @@ internal sealed class PlayerData
     {
         // A mode counts as unlocked only when it has a stored entry that is zero or higher; a
         // missing key or a negative value reads as locked.
-        var dummy = 0;
-        return gameModeStatus.TryGetValue(mode, out dummy) && dummy >= 0;
+        int progress;
+        return gameModeStatus.TryGetValue(mode, out progress) && progress >= 0;
     }
 
     public void UnlockMode(GameMode mode)

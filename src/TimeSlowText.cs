@@ -30,7 +30,7 @@ internal class TimeSlowText : MonoBehaviour
     private void Update()
     {
         // t runs from 0 at Duration 1 s; the curve moves z from 80 toward 11.3.
-        this.transform.localPosition = Impeller.BezierCurve3.CalculatePoint(MotionPath, (double)(lifetime / Duration));
+        this.transform.localPosition = Impeller.BezierCurve3.CalculatePoint(MotionPath, lifetime / Duration);
         this.transform.localEulerAngles += new Vector3(0, 0, Time.deltaTime * 30f);
 
         // Only removed once z drops below 0.1; the curve's end point stays at 11.3, so reaching
