@@ -251,8 +251,8 @@ internal sealed class ActionRules : ILevelRules
 						// not.
 						if (this.level.SquaresOnly)
 						{
-							var h = Mathf.Log(newComposite, prime);
-							if (h == (int)h)
+							var exponent = Mathf.Log(newComposite, prime);
+							if (exponent == (int)exponent)
 							{
 								newComposites.Add(newComposite);
 							}
@@ -403,58 +403,58 @@ internal sealed class ActionRules : ILevelRules
 
 	void ILevelRules.NumberCollidedWithNumber(LevelState state, Number left, Number right)
 	{
-		var leftBomb = Maybe<Bomb>.Nothing;
+		var bomb = Maybe<Bomb>.Nothing;
 		var bombTarget = Maybe<FullyShieldedAsteroid>.Nothing;
 		var bombatron = Maybe<Bombatron>.Nothing;
 		if (left.GetComponent<Bomb>() != null && right.GetComponent<FullyShieldedAsteroid>() != null)
 		{
-			leftBomb = left.GetComponent<Bomb>();
+			bomb = left.GetComponent<Bomb>();
 			bombTarget = right.GetComponent<FullyShieldedAsteroid>();
 		}
 		else if (right.GetComponent<Bomb>() != null && left.GetComponent<FullyShieldedAsteroid>() != null)
 		{
-			leftBomb = right.GetComponent<Bomb>();
+			bomb = right.GetComponent<Bomb>();
 			bombTarget = left.GetComponent<FullyShieldedAsteroid>();
 		}
 		// The bomb counts only against the shielded asteroid it is targeting. After detonating, it
 		// is reset to value 1 and relaunched from the edge.
-		if (leftBomb.HasValue && bombTarget.HasValue && (leftBomb.Value.Target.HasValue && leftBomb.Value.Target.Value == bombTarget))
+		if (bomb.HasValue && bombTarget.HasValue && (bomb.Value.Target.HasValue && bomb.Value.Target.Value == bombTarget))
 		{
 			this.ships.First().GetComponent<AudioSource>().Play("BaseDestroyed", volume: 5f);
 			var explosion = state.AddPrefab("Explosions/BombExplosion", default(Vector3));
-			explosion.transform.position = leftBomb.Value.transform.position;
+			explosion.transform.position = bomb.Value.transform.position;
 			explosion.transform.localScale = Vector3.one * 0.1f;
-			leftBomb.Value.Target = Maybe.Nothing;
-			leftBomb.Value.Timer = Maybe.Nothing;
-			leftBomb.Value.GetComponent<Number>().Value = 1;
-			leftBomb.Value.GetComponent<Collider>().isTrigger = false;
-			this.OnBoundsExited(state, leftBomb.Value.GetComponent<Number>());
+			bomb.Value.Target = Maybe.Nothing;
+			bomb.Value.Timer = Maybe.Nothing;
+			bomb.Value.GetComponent<Number>().Value = 1;
+			bomb.Value.GetComponent<Collider>().isTrigger = false;
+			this.OnBoundsExited(state, bomb.Value.GetComponent<Number>());
 			state.StartCoroutine(this.PlayCompletedFactorAnimation(state, bombTarget.Value.GetComponent<Number>()));
 		}
 		if (left.GetComponent<Bomb>() != null && right.GetComponent<Bombatron>() != null)
 		{
-			leftBomb = left.GetComponent<Bomb>();
+			bomb = left.GetComponent<Bomb>();
 			bombatron = right.GetComponent<Bombatron>();
 		}
 		else if (right.GetComponent<Bomb>() != null && left.GetComponent<Bombatron>() != null)
 		{
-			leftBomb = right.GetComponent<Bomb>();
+			bomb = right.GetComponent<Bomb>();
 			bombatron = left.GetComponent<Bombatron>();
 		}
 		// The bomb must be aimed at this Bombatron to damage it, and it is destroyed on impact.
-		if (leftBomb.HasValue && bombatron.HasValue && (leftBomb.Value.BossTarget.HasValue && leftBomb.Value.BossTarget.Value == bombatron))
+		if (bomb.HasValue && bombatron.HasValue && (bomb.Value.BossTarget.HasValue && bomb.Value.BossTarget.Value == bombatron))
 		{
 			bombatron.Value.Damage();
 			if (bombatron.Value.IsDead())
 			{
 				state.StartCoroutine(this.PlayCompletedFactorAnimation(state, bombatron.Value.GetComponent<Number>()));
 			}
-			leftBomb.Value.BossTarget = Maybe.Nothing;
+			bomb.Value.BossTarget = Maybe.Nothing;
 			this.ships.First().GetComponent<AudioSource>().Play("BaseDestroyed", volume: 5f);
 			var explosion = state.AddPrefab("Explosions/BombExplosion", default(Vector3));
-			explosion.transform.position = leftBomb.Value.transform.position;
+			explosion.transform.position = bomb.Value.transform.position;
 			explosion.transform.localScale = Vector3.one * 0.1f;
-			UnityEngine.Object.Destroy(leftBomb.Value.gameObject);
+			UnityEngine.Object.Destroy(bomb.Value.gameObject);
 		}
 	}
 	void ILevelRules.NumberCollidedWithOther(LevelState state, Number number, Collider collider)
