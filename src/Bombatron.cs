@@ -71,7 +71,7 @@ internal class Bombatron : MonoBehaviour
             // The factor count is 2 at full health and grows by one per lost shield. With primes
             // {2,3,5,7} and one shield lost, 3 factors can give 2*5*7=70. The smallest product of
             // that many primes must stay at or below 100, or this loop never ends.
-            for (int i = 0; i < ShotCount + (Shields.Length - health); i++)
+            for (int i = 0; i < 2 + (Shields.Length - health); i++)
                 value *= primes[UnityEngine.Random.Range(0, primes.Length)];
         }
         GetComponent<Number>().Value = value;

@@ -68,7 +68,7 @@ class BulletShooter : MonoBehaviour
         // Parented to the gun first so the local offset and angle follow the gun's aim, then moved
         // to the level root so it stops turning with the gun.
         bullet.transform.parent = Gun;
-        bullet.transform.localPosition = new Vector3(0, 0, ShotDelay);
+        bullet.transform.localPosition = new Vector3(0, 0, .2f);
         // Turned 90 degrees so the bullet's right axis, its travel direction, lines up with the
         // gun's up axis.
         bullet.transform.localEulerAngles = new Vector3(0, 0, 90);

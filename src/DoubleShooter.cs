@@ -59,7 +59,7 @@ class DoubleShooter : MonoBehaviour
             // fire sounds.
             var bullet = levelState.AddPrefab("Bullet").GetComponent<Bullet>();
             bullet.transform.parent = gun;
-            bullet.transform.localPosition = new Vector3(0, 0, ShotDelay);
+            bullet.transform.localPosition = new Vector3(0, 0, .2f);
             bullet.transform.localEulerAngles = new Vector3(0, 0, 90);
             bullet.transform.parent = levelState.transform;
 
