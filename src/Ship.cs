@@ -72,6 +72,12 @@ public class Ship : MonoBehaviour
 
     public void Move(Maybe<Vector3> activeTouchPosition)
     {
+        // A paused frame holds the ship: steering with no time passing would make its acceleration NaN.
+        if (Time2.IsPaused)
+        {
+            return;
+        }
+
         // When a touch is released, the ship targets where it is now, so it stops instead of
         // continuing to the last touch point.
         if (this.isTouching && !activeTouchPosition.HasValue)

@@ -295,4 +295,30 @@ public class PlayTests
         Assert.Equal("Title", Host.SceneName);
         Assert.True(Game.Logged("LevelEnded: quit"));
     }
+
+    [Fact]
+    public void A_pause_at_full_speed_holds_the_ship_and_after_back_it_flies_on_toward_the_finger()
+    {
+        Game.Play(GameMode.Action1);
+        var ship = Player.FirstShip.transform;
+        var finger = ship.position + new Vector3(0f, 3f, 0f);
+        // Flying up at exactly its full speed, with a finger held ahead of it.
+        ship.rotation = Quaternion.Euler(0f, 0f, 90f);
+        ship.GetComponent<Rigidbody>().velocity = new Vector3(0f, 9f, 0f);
+        Game.Touch(finger);
+        Game.Key(KeyCode.Escape);
+        Assert.True(Game.Find("PauseMenu").activeSelf);
+        Game.Frames(3);
+
+        // After Back the ship drifts on to the top of the playfield before the finger comes down again.
+        Host.Lift(0);
+        Game.Frames(1);
+        Game.Press("PauseBack");
+        Game.Seconds(1f);
+        var distance = (finger - ship.position).magnitude;
+        Game.Touch(finger);
+        Game.Seconds(0.5f);
+        Assert.False(float.IsNaN(ship.position.x));
+        Assert.True((finger - ship.position).magnitude < distance - 1f);
+    }
 }
