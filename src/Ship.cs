@@ -72,12 +72,6 @@ public class Ship : MonoBehaviour
 
     public void Move(Maybe<Vector3> activeTouchPosition)
     {
-        // A paused frame holds the ship: steering with no time passing would make its acceleration NaN.
-        if (Time2.IsPaused)
-        {
-            return;
-        }
-
         // When a touch is released, the ship targets where it is now, so it stops instead of
         // continuing to the last touch point.
         if (this.isTouching && !activeTouchPosition.HasValue)
@@ -97,9 +91,9 @@ public class Ship : MonoBehaviour
         EngineLoop.SetActive(false);
 
         
-        // Steering is skipped only while invulnerability came from a hit that also took away
-        // control.
-        if (this.isTouching && this.IsPlayerControllable && (!IsInvulnerable || !hasLostControl))
+        // Steering is skipped while invulnerability came from a hit that also took away
+        // control, and on a paused frame, where no time passing would make its acceleration NaN.
+        if (this.isTouching && this.IsPlayerControllable && (!IsInvulnerable || !hasLostControl) && !Time2.IsPaused)
         {
 
             var velocity = this.GetComponent<Rigidbody>().velocity;

@@ -320,5 +320,10 @@ public class PlayTests
         Game.Seconds(0.5f);
         Assert.False(float.IsNaN(ship.position.x));
         Assert.True((finger - ship.position).magnitude < distance - 1f);
+
+        // Still steering toward the held finger, the engine falls silent once the game pauses.
+        Assert.True(ship.GetComponent<AudioSource>().isPlaying);
+        Game.Key(KeyCode.Escape);
+        Assert.False(ship.GetComponent<AudioSource>().isPlaying);
     }
 }
